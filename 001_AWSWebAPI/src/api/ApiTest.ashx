@@ -1,0 +1,1 @@
+<%@ WebHandler Language="C#" CodeBehind="ApiTest.ashx.cs" Class="AWS.WebAPI.api.ApiTest" %>

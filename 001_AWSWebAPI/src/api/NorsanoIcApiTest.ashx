@@ -1,0 +1,1 @@
+<%@ WebHandler Language="C#" CodeBehind="NorsanoIcApiTest.ashx.cs" Class="AWS.WebAPI.api.NorsanoIcApiTest" %>

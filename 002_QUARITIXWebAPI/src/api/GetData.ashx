@@ -1,0 +1,1 @@
+<%@ WebHandler Language="C#" CodeBehind="GetData.cs" Class="QUARITIX.WebAPI.api.GetData" %>

@@ -1,0 +1,1 @@
+<%@ WebHandler Language="C#" CodeBehind="WriteData.ashx.cs" Class="QUARITIX.WebAPI.api.WriteData" %>

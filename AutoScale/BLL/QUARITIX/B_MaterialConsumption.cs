@@ -1,0 +1,9 @@
+namespace AutoScale.BLL.QUARITIX
+{
+    /// <summary>
+    /// 与 AWS 相同
+    /// </summary>
+    public class B_MaterialConsumption : AWS.B_MaterialConsumption
+    {
+    }
+}
