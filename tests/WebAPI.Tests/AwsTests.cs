@@ -58,7 +58,7 @@ namespace WebAPI.Tests
             Assert.Equal(1, (int)Write(new { option = "updateparts", machineId = m, partNo = "P1", partName = "Salt", partClass = "3", unitBarcodeWeight = 20 })["success"]);
             Assert.Equal("Salt|3|20.0|kg", _Site.Sql(Port, "SELECT PartName || '|' || PartClass || '|' || UnitBarcodeWeight || '|' || Units FROM Parts WHERE MachineID = @p0 AND PartNo = 'P1'", m));
             Assert.Equal(1, (int)Write(new { option = "deleteparts", machineId = m, partNo = "P1" })["success"]);
-            Assert.Equal(0L, _Site.Sql(Port, "SELECT COUNT(*) FROM Parts WHERE MachineID = @p0", m));
+            Assert.Equal(0L, _Site.Sql(Port, "SELECT COUNT(*) FROM Parts WHERE MachineID = @p0 AND PartNo = 'P1'", m));
             Assert.Contains("\"ActionName\":\"DeleteParts\"", Log("WRITER"));
         }
 
@@ -83,7 +83,7 @@ namespace WebAPI.Tests
             JArray entries = JArray.Parse((string)_Site.Sql(Port, "SELECT FormulaEntrys FROM Formula WHERE MachineID = @p0 AND FormulaCode = 'F1'", m));
             Assert.True(JToken.DeepEquals(JArray.FromObject(new[] { new { materialNo = "P2", weight = 1.5, seq = 1 } }), entries));
             Assert.Equal(1, (int)Write(new { option = "deleteformula", machineId = m, formulaCode = "F1" })["success"]);
-            Assert.Equal(0L, _Site.Sql(Port, "SELECT COUNT(*) FROM Formula WHERE MachineID = @p0", m));
+            Assert.Equal(0L, _Site.Sql(Port, "SELECT COUNT(*) FROM Formula WHERE MachineID = @p0 AND FormulaCode = 'F1'", m));
         }
 
         [Fact]

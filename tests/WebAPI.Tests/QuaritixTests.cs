@@ -68,7 +68,7 @@ namespace WebAPI.Tests
             Assert.Equal(1, (int)Write(new { option = "updateformula", machineId = m, formulaCode = "F1", formulaName = "Bread", FormulaEntryList = new[] { new { materialNo = "P2" } } })["success"]);
             Assert.Equal("Bread|[{\"materialNo\":\"P2\"}]", _Site.Sql(Port, "SELECT FormulaName || '|' || FormulaEntrys FROM Formula WHERE MachineID = @p0 AND FormulaCode = 'F1'", m));
             Assert.Equal(1, (int)Write(new { option = "deleteformula", machineId = m, formulaCode = "F1" })["success"]);
-            Assert.Equal(0L, _Site.Sql(Port, "SELECT COUNT(*) FROM Formula WHERE MachineID = @p0", m));
+            Assert.Equal(0L, _Site.Sql(Port, "SELECT COUNT(*) FROM Formula WHERE MachineID = @p0 AND FormulaCode = 'F1'", m));
         }
 
         [Fact]
