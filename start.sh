@@ -22,7 +22,6 @@ for site in $sites; do
     project=${site%%:*}
     port=${site##*:}
     dir="$root/$(dirname "$project")"
-    [ -f "$project" ] || continue
     dotnet build "$project" -nologo -v quiet
     mkdir -p "$dir/App_Data"
     [ -f "$dir/App_Data/AutoScale.db" ] || sqlite3 "$dir/App_Data/AutoScale.db" < AutoScale/Schema.sql

@@ -37,16 +37,16 @@ namespace Common
         /// </summary>
         public void WriteReadmeLog(List<string> lines, LogType type)
         {
-            string time = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
+            DateTime now = DateTime.Now;
             string dir = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Log", type.ToString());
             lock (_Lock)
             {
                 Directory.CreateDirectory(dir);
-                using (StreamWriter writer = File.AppendText(Path.Combine(dir, DateTime.Now.ToString("yyyyMMdd") + ".txt")))
+                using (StreamWriter writer = File.AppendText(Path.Combine(dir, now.ToString("yyyyMMdd") + ".txt")))
                 {
                     foreach (string line in lines)
                     {
-                        writer.WriteLine(string.Format("{0} {1}", time, line));
+                        writer.WriteLine(string.Format("{0:yyyy-MM-dd HH:mm:ss} {1}", now, line));
                     }
                 }
             }
