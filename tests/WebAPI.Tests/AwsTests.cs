@@ -59,7 +59,7 @@ namespace WebAPI.Tests
             Assert.Equal("Salt|3|20.0|kg", _Site.Sql(Port, "SELECT PartName || '|' || PartClass || '|' || UnitBarcodeWeight || '|' || Units FROM Parts WHERE MachineID = @p0 AND PartNo = 'P1'", m));
             Assert.Equal(1, (int)Write(new { option = "deleteparts", machineId = m, partNo = "P1" })["success"]);
             Assert.Equal(0L, _Site.Sql(Port, "SELECT COUNT(*) FROM Parts WHERE MachineID = @p0 AND PartNo = 'P1'", m));
-            Assert.Contains("\"ActionName\":\"DeleteParts\"", Log("WRITER"));
+            Assert.Contains("\"IsSuccess\":true", Log("WRITER").Split('\n').Last(line => line.Contains("\"ActionName\":\"DeleteParts\"") && line.Contains(m.ToString())));
         }
 
         [Fact]
@@ -131,6 +131,9 @@ namespace WebAPI.Tests
             _Site.AddWeighingRecord(Port, "R1", "P1", "B1", 3, 2.50, "2026-11-01 09:00:01");
             JArray rows = (JArray)Query("getweighingrecord", "workOrderNo=R1&formulaCode=F1&weighTimeFrom=20261101080000&weighTimeTo=20261101090000")["rtndata"];
             Assert.Equal(new[] { 2.49m, 2.51m }, rows.Select(r => (decimal)r["actualWeight"]));
+            _Site.Sql(Port, "INSERT INTO WeighingRecord (Corp, MachineID, WorkOrderNo, Barcode, WeighTime) VALUES ('A1', @p0, 'R2', 'N1', '2026-11-01 10:00:00')", _Site.MachineId);
+            Assert.Equal(JValue.CreateNull(), Assert.Single(Query("getweighingrecord", "workOrderNo=R2")["rtndata"])["setWeight"]);
+            Assert.Equal(JValue.CreateNull(), Assert.Single(Query("gettracebackdata", "barcode=N1")["rtndata"])["batch"]);
         }
 
         [Fact]

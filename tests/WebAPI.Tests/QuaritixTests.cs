@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -47,7 +48,7 @@ namespace WebAPI.Tests
             Assert.Equal("Salt|20.0|kg", _Site.Sql(Port, "SELECT PartName || '|' || UnitBarcodeWeight || '|' || Units FROM Parts WHERE " + LineInventory + " AND PartNo = @p0", _Code));
             Assert.Equal(1, (int)Write(new { option = "deleteparts", partNo = _Code })["success"]);
             Assert.Equal(0L, _Site.Sql(Port, "SELECT COUNT(*) FROM Parts WHERE PartNo = @p0", _Code));
-            Assert.Contains(_Code, File.ReadAllText(_Site.SitePath(Port, string.Format("Log/配料远程调用/{0:yyyyMMdd}.txt", DateTime.Now))));
+            Assert.Contains("\"IsSuccess\":true", File.ReadAllLines(_Site.SitePath(Port, string.Format("Log/配料远程调用/{0:yyyyMMdd}.txt", DateTime.Now))).Last(line => line.Contains("\"ActionName\":\"DeleteParts\"") && line.Contains(_Code)));
         }
 
         [Fact]

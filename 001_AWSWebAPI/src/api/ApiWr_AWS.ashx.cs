@@ -143,6 +143,7 @@ namespace AWS.WebAPI.api
                 {
                     returnData.success = 1;
                     returnData.rtnmsg = "ok";
+                    logModel.IsSuccess = true;
                 }
                 else
                 {
@@ -209,6 +210,7 @@ namespace AWS.WebAPI.api
                 {
                     returnData.success = 1;
                     returnData.rtnmsg = "ok";
+                    logModel.IsSuccess = true;
                 }
                 else
                 {
@@ -272,6 +274,7 @@ namespace AWS.WebAPI.api
                 {
                     returnData.success = 1;
                     returnData.rtnmsg = "ok";
+                    logModel.IsSuccess = true;
                 }
                 else
                 {
@@ -338,6 +341,7 @@ namespace AWS.WebAPI.api
                 {
                     returnData.success = 1;
                     returnData.rtnmsg = "ok";
+                    logModel.IsSuccess = true;
                 }
                 else
                 {
@@ -404,6 +408,7 @@ namespace AWS.WebAPI.api
                 {
                     returnData.success = 1;
                     returnData.rtnmsg = "ok";
+                    logModel.IsSuccess = true;
                 }
                 else
                 {
@@ -467,6 +472,7 @@ namespace AWS.WebAPI.api
                 {
                     returnData.success = 1;
                     returnData.rtnmsg = "ok";
+                    logModel.IsSuccess = true;
                 }
                 else
                 {
@@ -534,6 +540,7 @@ namespace AWS.WebAPI.api
                 {
                     returnData.success = 1;
                     returnData.rtnmsg = "ok";
+                    logModel.IsSuccess = true;
                 }
                 else
                 {
@@ -601,6 +608,7 @@ namespace AWS.WebAPI.api
                 {
                     returnData.success = 1;
                     returnData.rtnmsg = "ok";
+                    logModel.IsSuccess = true;
                 }
                 else
                 {
@@ -664,6 +672,7 @@ namespace AWS.WebAPI.api
                 {
                     returnData.success = 1;
                     returnData.rtnmsg = "ok";
+                    logModel.IsSuccess = true;
                 }
                 else
                 {
@@ -728,6 +737,7 @@ namespace AWS.WebAPI.api
                 {
                     returnData.success = 1;
                     returnData.rtnmsg = "ok";
+                    logModel.IsSuccess = true;
                 }
                 else
                 {
@@ -788,6 +798,7 @@ namespace AWS.WebAPI.api
                 {
                     returnData.success = 1;
                     returnData.rtnmsg = "ok";
+                    logModel.IsSuccess = true;
                 }
                 else
                 {
@@ -845,6 +856,7 @@ namespace AWS.WebAPI.api
                 {
                     returnData.success = 1;
                     returnData.rtnmsg = "ok";
+                    logModel.IsSuccess = true;
                 }
                 else
                 {

@@ -153,6 +153,7 @@ namespace QUARITIX.WebAPI.api
                 {
                     result.success = 1;
                     result.rtnmsg = "ok";
+                    logModel.IsSuccess = true;
                 }
                 else
                 {
@@ -221,6 +222,7 @@ namespace QUARITIX.WebAPI.api
                 {
                     result.success = 1;
                     result.rtnmsg = "ok";
+                    logModel.IsSuccess = true;
                 }
                 else
                 {
@@ -282,6 +284,7 @@ namespace QUARITIX.WebAPI.api
                 {
                     result.success = 1;
                     result.rtnmsg = "ok";
+                    logModel.IsSuccess = true;
                 }
                 else
                 {
@@ -346,6 +349,7 @@ namespace QUARITIX.WebAPI.api
                 {
                     result.success = 1;
                     result.rtnmsg = "ok";
+                    logModel.IsSuccess = true;
                 }
                 else
                 {
@@ -403,6 +407,7 @@ namespace QUARITIX.WebAPI.api
                 {
                     result.success = 1;
                     result.rtnmsg = "ok";
+                    logModel.IsSuccess = true;
                 }
                 else
                 {
@@ -459,6 +464,7 @@ namespace QUARITIX.WebAPI.api
                 {
                     result.success = 1;
                     result.rtnmsg = "ok";
+                    logModel.IsSuccess = true;
                 }
                 else
                 {
@@ -513,6 +519,7 @@ namespace QUARITIX.WebAPI.api
                 {
                     result.success = 1;
                     result.rtnmsg = "ok";
+                    logModel.IsSuccess = true;
                 }
                 else
                 {
@@ -563,6 +570,7 @@ namespace QUARITIX.WebAPI.api
                 {
                     result.success = 1;
                     result.rtnmsg = "ok";
+                    logModel.IsSuccess = true;
                 }
                 else
                 {
@@ -608,6 +616,7 @@ namespace QUARITIX.WebAPI.api
                 {
                     result.success = 1;
                     result.rtnmsg = "ok";
+                    logModel.IsSuccess = true;
                 }
                 else
                 {
@@ -668,6 +677,7 @@ namespace QUARITIX.WebAPI.api
                 {
                     result.success = 1;
                     result.rtnmsg = "ok";
+                    logModel.IsSuccess = true;
                 }
                 else
                 {
@@ -719,6 +729,7 @@ namespace QUARITIX.WebAPI.api
                 {
                     result.success = 1;
                     result.rtnmsg = "ok";
+                    logModel.IsSuccess = true;
                 }
                 else
                 {
@@ -766,6 +777,7 @@ namespace QUARITIX.WebAPI.api
                 {
                     result.success = 1;
                     result.rtnmsg = "ok";
+                    logModel.IsSuccess = true;
                 }
                 else
                 {

@@ -25,15 +25,15 @@ namespace AutoScale.Model.WebAPI.AWS
 
         public string formulaCode { get; set; }
 
-        public int batch { get; set; }
+        public int? batch { get; set; }
 
         public string materialNo { get; set; }
 
         public string barcode { get; set; }
 
-        public decimal setWeight { get; set; }
+        public decimal? setWeight { get; set; }
 
-        public decimal actualWeight { get; set; }
+        public decimal? actualWeight { get; set; }
 
         public string weighTime { get; set; }
     }
@@ -69,9 +69,9 @@ namespace AutoScale.Model.WebAPI.AWS
 
         public string formulaCode { get; set; }
 
-        public int batch { get; set; }
+        public int? batch { get; set; }
 
-        public decimal actualWeight { get; set; }
+        public decimal? actualWeight { get; set; }
 
         public string weighTime { get; set; }
     }
@@ -85,6 +85,6 @@ namespace AutoScale.Model.WebAPI.AWS
 
         public string materialNo { get; set; }
 
-        public decimal consumption { get; set; }
+        public decimal? consumption { get; set; }
     }
 }
