@@ -1,7 +1,7 @@
 #!/usr/bin/env bash
 # Builds both sites and serves them on 127.0.0.1 until stopped:
-#   AWS      (001_AWSWebAPI/src)      at AWS_PORT      (default 8080)
-#   QUARITIX (002_QUARITIXWebAPI/src) at QUARITIX_PORT (default 8081)
+#   AWS      (AWS.WebAPI)      at AWS_PORT      (default 8080)
+#   QUARITIX (QUARITIX.WebAPI) at QUARITIX_PORT (default 8081)
 # Each site runs in fastcgi-mono-server4 (at its port + 1000) behind one nginx.
 # A site's database, App_Data/AutoScale.db, is created from AutoScale/Schema.sql when missing.
 set -eu
@@ -9,7 +9,7 @@ cd "$(dirname "$0")"
 root=$(pwd)
 AWS_PORT=${AWS_PORT:-8080}
 QUARITIX_PORT=${QUARITIX_PORT:-8081}
-sites="001_AWSWebAPI/src/AWS.WebAPI.csproj:$AWS_PORT 002_QUARITIXWebAPI/src/QUARITIX.WebAPI.csproj:$QUARITIX_PORT"
+sites="AWS.WebAPI/AWS.WebAPI.csproj:$AWS_PORT QUARITIX.WebAPI/QUARITIX.WebAPI.csproj:$QUARITIX_PORT"
 
 run=$(mktemp -d)
 chmod 755 "$run"

@@ -84,7 +84,7 @@ namespace WebAPI.Tests
 
         public string SitePath(int port, string path)
         {
-            return Path.Combine(Root, port == AwsPort ? "001_AWSWebAPI/src" : "002_QUARITIXWebAPI/src", path);
+            return Path.Combine(Root, port == AwsPort ? "AWS.WebAPI" : "QUARITIX.WebAPI", path);
         }
 
         /// <summary>
