@@ -38,9 +38,9 @@ namespace AWS.WebAPI.api
                 byte[] arrByte = new byte[context.Request.InputStream.Length];
 
                 context.Request.InputStream.Read(arrByte, 0, arrByte.Length);
-                string emailMessage = System.Text.Encoding.UTF8.GetString(arrByte);
-                emailMessage = System.Web.HttpContext.Current.Server.UrlDecode(emailMessage);
-                logList.Add(emailMessage);
+                string requestBody = System.Text.Encoding.UTF8.GetString(arrByte);
+                requestBody = System.Web.HttpContext.Current.Server.UrlDecode(requestBody);
+                logList.Add(requestBody);
 
 
                 strResult = "ok";

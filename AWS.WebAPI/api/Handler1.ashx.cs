@@ -189,13 +189,13 @@ namespace AWS.WebAPI.api
                         , params_m.ConsTimeTo.Substring(6));
                 }
 
-                B_MaterialConsumption b_WorkOrder = new AutoScale.BLL.AWS.B_MaterialConsumption();
-                string str_json = b_WorkOrder.GetMaterialConsumption(params_m);
+                B_MaterialConsumption b_MaterialConsumption = new AutoScale.BLL.AWS.B_MaterialConsumption();
+                string str_json = b_MaterialConsumption.GetMaterialConsumption(params_m);
                 // The business layer reports failure through Msg rather than by throwing. Any
                 // non-blank Msg becomes an error, even if JSON was also returned.
-                if (!string.IsNullOrWhiteSpace(b_WorkOrder.Msg))
+                if (!string.IsNullOrWhiteSpace(b_MaterialConsumption.Msg))
                 {
-                    _LogModel.ResultStr = b_WorkOrder.Msg;
+                    _LogModel.ResultStr = b_MaterialConsumption.Msg;
                     throw new Exception(_LogModel.ResultStr);
                 }
 
@@ -257,11 +257,11 @@ namespace AWS.WebAPI.api
                     throw new Exception(_LogModel.ResultStr);
                 }
 
-                B_TraceBackData b_WorkOrder = new AutoScale.BLL.AWS.B_TraceBackData();
-                string str_json = b_WorkOrder.GetTraceBackData(plant, machineIdInt, barcode);
-                if (!string.IsNullOrWhiteSpace(b_WorkOrder.Msg))
+                B_TraceBackData b_TraceBackData = new AutoScale.BLL.AWS.B_TraceBackData();
+                string str_json = b_TraceBackData.GetTraceBackData(plant, machineIdInt, barcode);
+                if (!string.IsNullOrWhiteSpace(b_TraceBackData.Msg))
                 {
-                    _LogModel.ResultStr = b_WorkOrder.Msg;
+                    _LogModel.ResultStr = b_TraceBackData.Msg;
                     throw new Exception(_LogModel.ResultStr);
                 }
 
@@ -362,11 +362,11 @@ namespace AWS.WebAPI.api
                         , params_m.AlarmTimeTo.Substring(12));
                 }
 
-                B_Alarm b_WorkOrder = new AutoScale.BLL.AWS.B_Alarm();
-                string str_json = b_WorkOrder.GetAlarmLog(params_m);
-                if (!string.IsNullOrWhiteSpace(b_WorkOrder.Msg))
+                B_Alarm b_Alarm = new AutoScale.BLL.AWS.B_Alarm();
+                string str_json = b_Alarm.GetAlarmLog(params_m);
+                if (!string.IsNullOrWhiteSpace(b_Alarm.Msg))
                 {
-                    _LogModel.ResultStr = b_WorkOrder.Msg;
+                    _LogModel.ResultStr = b_Alarm.Msg;
                     throw new Exception(_LogModel.ResultStr);
                 }
 
@@ -569,11 +569,11 @@ namespace AWS.WebAPI.api
                         , params_m.WeighTimeTo.Substring(12));
                 }
 
-                B_WeighingRecord b_WorkOrder = new AutoScale.BLL.AWS.B_WeighingRecord();
-                string str_json = b_WorkOrder.GetWeighingRecord(params_m);
-                if (!string.IsNullOrWhiteSpace(b_WorkOrder.Msg))
+                B_WeighingRecord b_WeighingRecord = new AutoScale.BLL.AWS.B_WeighingRecord();
+                string str_json = b_WeighingRecord.GetWeighingRecord(params_m);
+                if (!string.IsNullOrWhiteSpace(b_WeighingRecord.Msg))
                 {
-                    _LogModel.ResultStr = b_WorkOrder.Msg;
+                    _LogModel.ResultStr = b_WeighingRecord.Msg;
                     throw new Exception(_LogModel.ResultStr);
                 }
 

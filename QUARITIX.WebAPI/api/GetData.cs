@@ -292,7 +292,7 @@ namespace QUARITIX.WebAPI.api
                     // Unlike B_WorkOrder, this business object is built without a model, and the
                     // plant reaches it only through wrs.
                     B_WeighingRecord bll = new B_WeighingRecord();
-                    string worklist = bll.GetWeighingRecord(wrs);
+                    string recordlist = bll.GetWeighingRecord(wrs);
                     if (!string.IsNullOrWhiteSpace(bll.Msg))
                     {
                         lm.ResultStr = bll.Msg;
@@ -303,7 +303,7 @@ namespace QUARITIX.WebAPI.api
                         ReturnDataModel<WeighingRecord> returnModel = new ReturnDataModel<WeighingRecord>();
                         returnModel.success = 1;
                         returnModel.rtnmsg = "ok";
-                        returnModel.rtndata = JsonConvert.DeserializeObject<List<WeighingRecord>>(worklist) ?? new List<WeighingRecord>();
+                        returnModel.rtndata = JsonConvert.DeserializeObject<List<WeighingRecord>>(recordlist) ?? new List<WeighingRecord>();
 
                         s = JsonConvert.SerializeObject(returnModel);
                     }
@@ -388,7 +388,7 @@ namespace QUARITIX.WebAPI.api
 
 
                     B_Alarm bll = new B_Alarm();
-                    string worklist = bll.GetAlarmLog(alos);
+                    string alarmlist = bll.GetAlarmLog(alos);
                     if (!string.IsNullOrWhiteSpace(bll.Msg))
                     {
                         lm.ResultStr = bll.Msg;
@@ -399,7 +399,7 @@ namespace QUARITIX.WebAPI.api
                         ReturnDataModel<AlarmLog> returnModel = new ReturnDataModel<AlarmLog>();
                         returnModel.success = 1;
                         returnModel.rtnmsg = "ok";
-                        returnModel.rtndata = JsonConvert.DeserializeObject<List<AlarmLog>>(worklist) ?? new List<AlarmLog>();
+                        returnModel.rtndata = JsonConvert.DeserializeObject<List<AlarmLog>>(alarmlist) ?? new List<AlarmLog>();
 
                         s = JsonConvert.SerializeObject(returnModel);
                     }
@@ -481,7 +481,7 @@ namespace QUARITIX.WebAPI.api
                     }
 
                     B_MaterialConsumption bll = new B_MaterialConsumption();
-                    string worklist = bll.GetMaterialConsumption(mcs);
+                    string consumptionlist = bll.GetMaterialConsumption(mcs);
                     if (!string.IsNullOrWhiteSpace(bll.Msg))
                     {
                         lm.ResultStr = bll.Msg;
@@ -492,7 +492,7 @@ namespace QUARITIX.WebAPI.api
                         ReturnDataModel<MaterialConsumption> returnModel = new ReturnDataModel<MaterialConsumption>();
                         returnModel.success = 1;
                         returnModel.rtnmsg = "ok";
-                        returnModel.rtndata = JsonConvert.DeserializeObject<List<MaterialConsumption>>(worklist) ?? new List<MaterialConsumption>();
+                        returnModel.rtndata = JsonConvert.DeserializeObject<List<MaterialConsumption>>(consumptionlist) ?? new List<MaterialConsumption>();
 
                         s = JsonConvert.SerializeObject(returnModel);
                     }
@@ -572,7 +572,7 @@ namespace QUARITIX.WebAPI.api
                     lm.Params = JsonConvert.SerializeObject(pds);
 
                     B_ProcessData bll = new B_ProcessData();
-                    string worklist = bll.GetProcessData(pds);
+                    string processlist = bll.GetProcessData(pds);
                     if (!string.IsNullOrWhiteSpace(bll.Msg))
                     {
                         lm.ResultStr = bll.Msg;
@@ -583,7 +583,7 @@ namespace QUARITIX.WebAPI.api
                         ReturnDataModel<ProcessData> returnModel = new ReturnDataModel<ProcessData>();
                         returnModel.success = 1;
                         returnModel.rtnmsg = "ok";
-                        returnModel.rtndata = JsonConvert.DeserializeObject<List<ProcessData>>(worklist) ?? new List<ProcessData>();
+                        returnModel.rtndata = JsonConvert.DeserializeObject<List<ProcessData>>(processlist) ?? new List<ProcessData>();
 
                         s = JsonConvert.SerializeObject(returnModel);
                     }

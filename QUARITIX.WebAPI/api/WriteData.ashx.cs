@@ -26,10 +26,10 @@ namespace QUARITIX.WebAPI.api
                 {
                     byte[] postBytes = new byte[context.Request.InputStream.Length];
                     context.Request.InputStream.Read(postBytes, 0, postBytes.Length);
-                    string ss = Encoding.UTF8.GetString(postBytes);
-                    ss = HttpContext.Current.Server.UrlDecode(ss);
+                    string jsonStr = Encoding.UTF8.GetString(postBytes);
+                    jsonStr = HttpContext.Current.Server.UrlDecode(jsonStr);
 
-                    ActionModel actionInfo = JsonConvert.DeserializeObject<ActionModel>(ss);
+                    ActionModel actionInfo = JsonConvert.DeserializeObject<ActionModel>(jsonStr);
 
                     if (string.IsNullOrEmpty(actionInfo.option))
                     {
@@ -40,40 +40,40 @@ namespace QUARITIX.WebAPI.api
                     switch (actionInfo.option.ToLower())
                     {
                         case "addparts":
-                            AddParts(context, ss, ref rtnStr);
+                            AddParts(context, jsonStr, ref rtnStr);
                             break;
                         case "updateparts":
-                            UpdateParts(context, ss, ref rtnStr);
+                            UpdateParts(context, jsonStr, ref rtnStr);
                             break;
                         case "deleteparts":
-                            DeleteParts(context, ss, ref rtnStr);
+                            DeleteParts(context, jsonStr, ref rtnStr);
                             break;
                         case "addmaterialbarcode":
-                            AddMaterialBarcode(context, ss, ref rtnStr);
+                            AddMaterialBarcode(context, jsonStr, ref rtnStr);
                             break;
                         case "updatematerialbarcode":
-                            UpdateMaterialBarcode(context, ss, ref rtnStr);
+                            UpdateMaterialBarcode(context, jsonStr, ref rtnStr);
                             break;
                         case "deletematerialbarcode":
-                            DeleteMaterialBarcode(context, ss, ref rtnStr);
+                            DeleteMaterialBarcode(context, jsonStr, ref rtnStr);
                             break;
                         case "addformula":
-                            AddFormula(context, ss, ref rtnStr);
+                            AddFormula(context, jsonStr, ref rtnStr);
                             break;
                         case "updateformula":
-                            UpdateFormula(context, ss, ref rtnStr);
+                            UpdateFormula(context, jsonStr, ref rtnStr);
                             break;
                         case "deleteformula":
-                            DeleteFormula(context, ss, ref rtnStr);
+                            DeleteFormula(context, jsonStr, ref rtnStr);
                             break;
                         case "addworkorder":
-                            AddWorkOrder(context, ss, ref rtnStr);
+                            AddWorkOrder(context, jsonStr, ref rtnStr);
                             break;
                         case "updateworkorder":
-                            UpdateWorkOrder(context, ss, ref rtnStr);
+                            UpdateWorkOrder(context, jsonStr, ref rtnStr);
                             break;
                         case "deleteworkorder":
-                            DeleteWorkOrder(context, ss, ref rtnStr);
+                            DeleteWorkOrder(context, jsonStr, ref rtnStr);
                             break;
                         default:
                             rtnStr = JsonConvert.SerializeObject(new ReturnDataModel2("Invalid parameter:option", 0));
