@@ -40,7 +40,7 @@ namespace AWS.WebAPI.api
 
                 // The query string takes precedence over a posted form field. If neither is
                 // present the value is empty and the request is rejected below.
-                action = context.Request.QueryString["option"] ?? (context.Request.Form["option"] == null ? string.Empty : context.Request.Form["option"].ToString());
+                action = context.Request.QueryString["option"] ?? (context.Request.Form["option"] == null ? string.Empty : context.Request.Form["option"]);
                 callback = context.Request.QueryString["callback"] ?? string.Empty;
                 // The callback is echoed into the response as code, so only dotted identifier
                 // names are accepted. A rejected name is cleared before return so the error itself

@@ -34,7 +34,7 @@ namespace QUARITIX.WebAPI.api
 
                 // The query string wins over the form. The form is read only when the query string
                 // has no "option".
-                option = context.Request.QueryString["option"] ?? (context.Request.Form["option"] == null ? string.Empty : context.Request.Form["option"].ToString());
+                option = context.Request.QueryString["option"] ?? (context.Request.Form["option"] == null ? string.Empty : context.Request.Form["option"]);
                 cb = context.Request.QueryString["callback"] ?? string.Empty;
 
                 if (!string.IsNullOrEmpty(cb) && !IsValidCallbackName(cb))
